@@ -4,8 +4,8 @@ namespace fblib
 {
     public class ChangeLogoMgr
     {
-        private const string FB_CHANGE_LOGO_32_EXE = "ChangeLogo32.exe";
-        private const string FB_CHANGE_LOGO_64_EXE = "ChangeLogo64.exe";
+        internal const string FB_CHANGE_LOGO_32_EXE = "ChangeLogo32.exe";
+        internal const string FB_CHANGE_LOGO_64_EXE = "ChangeLogo64.exe";
 
         private FlashMgr m_FlashMgr = null;
 
