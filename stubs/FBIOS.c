@@ -95,14 +95,19 @@ static void chip_path(char *path)
     read_value("Image", path, FBIOS_MAX_PATH);
 }
 
-/* The chip's size: the byte length of its image, 0 when it is missing. */
+/* The byte length of the file, 0 when it is missing. */
+static uint32_t file_size(const char *path)
+{
+    struct stat file;
+    return stat(path, &file) == 0 ? (uint32_t)file.st_size : 0;
+}
+
+/* The chip's size: the byte length of its image. */
 static uint32_t chip_size(void)
 {
     char path[FBIOS_MAX_PATH];
-    struct stat image;
-
     chip_path(path);
-    return stat(path, &image) == 0 ? (uint32_t)image.st_size : 0;
+    return file_size(path);
 }
 
 void Get_Bios_InfoEx(char *szBiosModalname, char *szBiosPartnumber, long long *lBiosVenderType)
@@ -153,12 +158,13 @@ unsigned char FlashBiosEx(int mode, const char *FilePathName, int ClearDMI, int 
     g_progress = 0;
     g_done = 0;
 
+    chip_path(path);
     data = (unsigned char *)read_file(FilePathName, &length);
     if (data == NULL)
     {
         return finish(FB_FILE_UNREADABLE);
     }
-    if (length != (long)chip_size())
+    if (length != (long)file_size(path))
     {
         free(data);
         return finish(FB_SIZE_MISMATCH);
@@ -168,7 +174,6 @@ unsigned char FlashBiosEx(int mode, const char *FilePathName, int ClearDMI, int 
     write_number("LoadCmosDefault", LoadCOMSDefault != 0);
     write_number("Para", para);
 
-    chip_path(path);
     chip = fopen(path, "r+b");
     if (chip == NULL)
     {
