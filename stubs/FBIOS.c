@@ -15,6 +15,7 @@
  * SpecialCase, SpecialVersion (CheckSpecialCase), ConditionFlag (SetConditionFlag), and
  * Exception, the code of the last failed call (0 after a success).
  */
+#include <stdbool.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -24,7 +25,7 @@
 #include "files.h"
 
 int GetPrivateProfileString(const char *section, const char *key, const char *def, char *result, int size, const char *path);
-long long WritePrivateProfileString(const char *section, const char *key, const char *value, const char *path);
+int WritePrivateProfileString(const char *section, const char *key, const char *value, const char *path);
 
 #define FBIOS_INI "fbios.ini"
 #define FBIOS_SECTION "FBIOS"
@@ -110,11 +111,11 @@ static uint32_t chip_size(void)
     return file_size(path);
 }
 
-void Get_Bios_InfoEx(char *szBiosModalname, char *szBiosPartnumber, long long *lBiosVenderType)
+void Get_Bios_InfoEx(char *szBiosModalname, char *szBiosPartnumber, int32_t *lBiosVenderType)
 {
     read_value("Model", szBiosModalname, 80);
     read_value("PartNumber", szBiosPartnumber, 9);
-    *lBiosVenderType = read_number("VendorType");
+    *lBiosVenderType = (int32_t)read_number("VendorType");
 }
 
 void Get_Flash_InfoEx(char *szFlashType, uint32_t *FlashSize)
@@ -246,12 +247,12 @@ void SetConditionFlag(unsigned int dwFlag)
     write_number("ConditionFlag", dwFlag);
 }
 
-int IsDualBiosSupported(void)
+bool IsDualBiosSupported(void)
 {
     return read_number("DualBios") != 0;
 }
 
-int IsUtilityActiveInMB(void)
+bool IsUtilityActiveInMB(void)
 {
     return read_number("UtilityActive") != 0;
 }

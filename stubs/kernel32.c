@@ -148,7 +148,7 @@ int GetPrivateProfileString(const char *section, const char *key, const char *de
  * Sets key=value: in place when the key is there, else at the end of its section, else in a new
  * section at the end of the file, which is created when missing. Returns non-zero on success.
  */
-long long WritePrivateProfileString(const char *section, const char *key, const char *value, const char *path)
+int WritePrivateProfileString(const char *section, const char *key, const char *value, const char *path)
 {
     long length = 0;
     char *text = read_file(path, &length);

@@ -264,7 +264,7 @@ namespace fblib
         /// <param name="szBiosVendor"></param>
         private void RetrieveBiosInfo(out string szBiosModalname, out string szBiosPartNumber, out string szBiosVendor)
         {
-            long dwBiosFlashType = 0;
+            int dwBiosFlashType = 0;
             string strBiosFlashType = string.Empty;
             StringBuilder strBiosModel = new StringBuilder("", 80);
             // The part number buffer holds only 9 characters, so a longer part number cannot be

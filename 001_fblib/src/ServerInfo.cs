@@ -178,9 +178,9 @@ namespace fblib
 
             try
             {
-                FtpWebResponse ftpresp = (FtpWebResponse)ftpReq.GetResponse();
+                using FtpWebResponse ftpresp = (FtpWebResponse)ftpReq.GetResponse();
                 Stream reader = ftpresp.GetResponseStream();
-                FileStream writer = new FileStream(szCurrentMainFilePath + szFileName, FileMode.Create);
+                using FileStream writer = new FileStream(szCurrentMainFilePath + szFileName, FileMode.Create);
                 int nbuffSize = 2048;
                 byte[] buffer = new byte[nbuffSize];
                 int readCount = reader.Read(buffer, 0, nbuffSize);
@@ -227,9 +227,9 @@ namespace fblib
 
             try
             {
-                FtpWebResponse ftpresp = (FtpWebResponse)ftpReq.GetResponse();
+                using FtpWebResponse ftpresp = (FtpWebResponse)ftpReq.GetResponse();
                 Stream reader = ftpresp.GetResponseStream();
-                FileStream writer = new FileStream(szMeFlashZip, FileMode.Create);
+                using FileStream writer = new FileStream(szMeFlashZip, FileMode.Create);
                 int nbuffSize = 2048;
                 byte[] buffer = new byte[nbuffSize];
                 int readCount = reader.Read(buffer, 0, nbuffSize);
@@ -294,9 +294,9 @@ namespace fblib
 
             try
             {
-                FtpWebResponse ftpresp = (FtpWebResponse)ftpReq.GetResponse();
+                using FtpWebResponse ftpresp = (FtpWebResponse)ftpReq.GetResponse();
                 Stream reader = ftpresp.GetResponseStream();
-                FileStream writer = new FileStream(szCurrentMainFilePath + FB_BIOS_INI_FILE, FileMode.Create);
+                using FileStream writer = new FileStream(szCurrentMainFilePath + FB_BIOS_INI_FILE, FileMode.Create);
                 int nbuffSize = 2048;
                 byte[] buffer = new byte[nbuffSize];
                 int readCount = reader.Read(buffer, 0, nbuffSize);

@@ -15,7 +15,7 @@ namespace Interop.belrizo {
         ///szBiosPartnumber: CHAR*
         ///lBiosVenderType: long*
         [System.Runtime.InteropServices.DllImportAttribute("FBIOS.dll", EntryPoint="Get_Bios_InfoEx", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl, CharSet=System.Runtime.InteropServices.CharSet.Ansi, ExactSpelling=true)]
-        public static extern void Get_Bios_InfoEx([System.Runtime.InteropServices.OutAttribute()] System.Text.StringBuilder szBiosModalname, [System.Runtime.InteropServices.OutAttribute()] System.Text.StringBuilder szBiosPartnumber, ref long lBiosVenderType) ;
+        public static extern void Get_Bios_InfoEx([System.Runtime.InteropServices.OutAttribute()] System.Text.StringBuilder szBiosModalname, [System.Runtime.InteropServices.OutAttribute()] System.Text.StringBuilder szBiosPartnumber, ref int lBiosVenderType) ;
         
         /// Return Type: void
         ///szFlashType: CHAR*
@@ -67,11 +67,11 @@ namespace Interop.belrizo {
         
         /// Return Type: bool
         [System.Runtime.InteropServices.DllImportAttribute("FBIOS.dll", EntryPoint="IsDualBiosSupported", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl, CharSet=System.Runtime.InteropServices.CharSet.Ansi, ExactSpelling=true)]
-        public static extern bool IsDualBiosSupported() ;
+        [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.I1)] public static extern bool IsDualBiosSupported() ;
         
         /// Return Type: bool
         [System.Runtime.InteropServices.DllImportAttribute("FBIOS.dll", EntryPoint="IsUtilityActiveInMB", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl, CharSet=System.Runtime.InteropServices.CharSet.Ansi, ExactSpelling=true)]
-        public static extern bool IsUtilityActiveInMB() ;
+        [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.I1)] public static extern bool IsUtilityActiveInMB() ;
         
         /// Return Type: void
         ///bpBuf: void*
@@ -230,7 +230,7 @@ namespace Interop.belrizo {
         ///val: LPCSTR
         ///filePath: LPCSTR
         [System.Runtime.InteropServices.DllImportAttribute("kernel32.dll")]
-        public static extern long WritePrivateProfileString(string section, string key, string val, string filePath) ;
+        public static extern int WritePrivateProfileString(string section, string key, string val, string filePath) ;
     }
     
     
@@ -248,7 +248,7 @@ namespace Interop.belrizo {
         ///Var2: int
         ///Param1: wchar_t*
         ///Param2: wchar_t*
-        [System.Runtime.InteropServices.DllImportAttribute("MFCMB.dll", EntryPoint="GBFunc", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl, CharSet=System.Runtime.InteropServices.CharSet.Ansi, ExactSpelling=true)]
+        [System.Runtime.InteropServices.DllImportAttribute("MFCMB.dll", EntryPoint="GBFunc", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl, CharSet=System.Runtime.InteropServices.CharSet.Unicode, ExactSpelling=true)]
         public static extern System.IntPtr GBFunc(int Var1, int Var2, string Param1, System.Text.StringBuilder Param2) ;
     }
     
@@ -267,7 +267,7 @@ namespace Interop.belrizo {
         ///Var2: int
         ///Param1: wchar_t*
         ///intptr: BYTE->unsigned char
-        [System.Runtime.InteropServices.DllImportAttribute("MFCSPD.dll", EntryPoint="GBFunc", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl, CharSet=System.Runtime.InteropServices.CharSet.Ansi, ExactSpelling=true)]
+        [System.Runtime.InteropServices.DllImportAttribute("MFCSPD.dll", EntryPoint="GBFunc", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl, CharSet=System.Runtime.InteropServices.CharSet.Unicode, ExactSpelling=true)]
         public static extern System.IntPtr GBFunc(int Var1, int Var2, System.Text.StringBuilder Param1, byte intptr) ;
         
         /// Return Type: DWORD->unsigned int
@@ -299,31 +299,31 @@ namespace Interop.belrizo {
         ///hGpu: HGPU*
         ///pCount: int*
         [System.Runtime.InteropServices.DllImportAttribute("GPU_NV.dll", EntryPoint="InitializeApi", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl, CharSet=System.Runtime.InteropServices.CharSet.Ansi, ExactSpelling=true)]
-        public static extern bool InitializeApi(out System.IntPtr hGpu, out int pCount) ;
+        [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.I1)] public static extern bool InitializeApi(out System.IntPtr hGpu, out int pCount) ;
         
         /// Return Type: bool
         ///hGpu: HGPU
         ///delta: int
         [System.Runtime.InteropServices.DllImportAttribute("GPU_NV.dll", EntryPoint="ModifyGpuClock", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl, CharSet=System.Runtime.InteropServices.CharSet.Ansi, ExactSpelling=true)]
-        public static extern bool ModifyGpuClock(System.IntPtr hGpu, int delta) ;
+        [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.I1)] public static extern bool ModifyGpuClock(System.IntPtr hGpu, int delta) ;
         
         /// Return Type: bool
         ///hGpu: HGPU
         ///delta: int
         [System.Runtime.InteropServices.DllImportAttribute("GPU_NV.dll", EntryPoint="ModifyMemClock", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl, CharSet=System.Runtime.InteropServices.CharSet.Ansi, ExactSpelling=true)]
-        public static extern bool ModifyMemClock(System.IntPtr hGpu, int delta) ;
+        [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.I1)] public static extern bool ModifyMemClock(System.IntPtr hGpu, int delta) ;
         
         /// Return Type: bool
         ///hGpu: HGPU
         ///delta: int
         [System.Runtime.InteropServices.DllImportAttribute("GPU_NV.dll", EntryPoint="ModifyGpuVol", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl, CharSet=System.Runtime.InteropServices.CharSet.Ansi, ExactSpelling=true)]
-        public static extern bool ModifyGpuVol(System.IntPtr hGpu, int delta) ;
+        [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.I1)] public static extern bool ModifyGpuVol(System.IntPtr hGpu, int delta) ;
         
         /// Return Type: bool
         ///hGpu: HGPU
         ///power: int
         [System.Runtime.InteropServices.DllImportAttribute("GPU_NV.dll", EntryPoint="SetPowerCap", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl, CharSet=System.Runtime.InteropServices.CharSet.Ansi, ExactSpelling=true)]
-        public static extern bool SetPowerCap(System.IntPtr hGpu, int power) ;
+        [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.I1)] public static extern bool SetPowerCap(System.IntPtr hGpu, int power) ;
         
         /// Return Type: int
         ///hGpu: HGPU
@@ -351,7 +351,7 @@ namespace Interop.belrizo {
         
         /// Return Type: bool
         [System.Runtime.InteropServices.DllImportAttribute("GPU_NV.dll", EntryPoint="UnLoadApi", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl, CharSet=System.Runtime.InteropServices.CharSet.Ansi, ExactSpelling=true)]
-        public static extern bool UnLoadApi() ;
+        [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.I1)] public static extern bool UnLoadApi() ;
     }
 
     /// <summary>
@@ -419,7 +419,7 @@ namespace Interop.belrizo {
         ///Var2: unsigned int
         ///Param1: wchar_t*
         ///Param2: BYTE->unsigned char
-        [System.Runtime.InteropServices.DllImportAttribute("MFCCPU.dll", EntryPoint="GBFunc", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl, CharSet=System.Runtime.InteropServices.CharSet.Ansi, ExactSpelling=true)]
+        [System.Runtime.InteropServices.DllImportAttribute("MFCCPU.dll", EntryPoint="GBFunc", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl, CharSet=System.Runtime.InteropServices.CharSet.Unicode, ExactSpelling=true)]
         public static extern System.IntPtr GBFunc(uint Var1, uint Var2, string Param1, byte Param2) ;
         
         /// Return Type: int
