@@ -48,7 +48,7 @@ namespace fblib
 
             try
             {
-                ConnectFptServer(iServerSiteIndex);
+                ConnectFtpServer(iServerSiteIndex);
             }
             catch (Exception)
             {
@@ -154,13 +154,13 @@ namespace fblib
 
             GetCurrentPath(out szCurrentMainFilePath);
 
-            if ((string.IsNullOrEmpty(m_szAddress)) || (string.IsNullOrEmpty(m_sbDirectory)))
+            if ((string.IsNullOrEmpty(m_szAddress)) || (string.IsNullOrEmpty(m_szDirectory)))
             {
                 return;
             }
 
             szFileName = szPartNumber.ToLower() + "." + iServerSiteIndex.ToString();
-            string szUri = "ftp://" + m_szAddress + m_sbDirectory + "//" + szFileName;
+            string szUri = "ftp://" + m_szAddress + m_szDirectory + "//" + szFileName;
 
             Uri downloadFileUrl = new Uri(szUri);
             if (downloadFileUrl.Scheme != Uri.UriSchemeFtp)
@@ -170,7 +170,7 @@ namespace fblib
 
             FtpWebRequest ftpReq = (FtpWebRequest)FtpWebRequest.Create(szUri);
             ftpReq.Method = WebRequestMethods.Ftp.DownloadFile;
-            ftpReq.Credentials = new NetworkCredential(m_sbUserName, m_sbPassword);
+            ftpReq.Credentials = new NetworkCredential(m_szUserName, m_szPassword);
             ftpReq.KeepAlive = true;
             ftpReq.UseBinary = true;
             ftpReq.Proxy = null;
@@ -202,14 +202,14 @@ namespace fblib
 
         private void RetrieveMeFlashFromInternet()
         {
-            if ((string.IsNullOrEmpty(m_szAddress)) || (string.IsNullOrEmpty(m_sbDirectory)) || (string.IsNullOrEmpty(m_szMeZipFile)))
+            if ((string.IsNullOrEmpty(m_szAddress)) || (string.IsNullOrEmpty(m_szDirectory)) || (string.IsNullOrEmpty(m_szMeZipFile)))
             {
                 return;
             }
 
             string szMeFlashZip = Path.Combine(Path.GetTempPath(), RENAME_ME_ZIP);
 
-            string szUri = "ftp://" + m_szAddress + m_sbDirectory + "//" + m_szMeZipFile;
+            string szUri = "ftp://" + m_szAddress + m_szDirectory + "//" + m_szMeZipFile;
 
             Uri downloadFileUrl = new Uri(szUri);
             if (downloadFileUrl.Scheme != Uri.UriSchemeFtp)
@@ -219,7 +219,7 @@ namespace fblib
 
             FtpWebRequest ftpReq = (FtpWebRequest)FtpWebRequest.Create(szUri);
             ftpReq.Method = WebRequestMethods.Ftp.DownloadFile;
-            ftpReq.Credentials = new NetworkCredential(m_sbUserName, m_sbPassword);
+            ftpReq.Credentials = new NetworkCredential(m_szUserName, m_szPassword);
             ftpReq.KeepAlive = true;
             ftpReq.UseBinary = true;
             ftpReq.Proxy = null;
@@ -249,7 +249,7 @@ namespace fblib
             }
         }
 
-        private void ConnectFptServer(int iServerSiteIndex)
+        private void ConnectFtpServer(int iServerSiteIndex)
         {
             string szCurrentMainFilePath = string.Empty;
             string szConfigIniFile = string.Empty;
@@ -272,9 +272,9 @@ namespace fblib
             NativeKernel32Api.WritePrivateProfileString("SERVER", "Default", szSection, szConfigIniFile);
 
             m_szAddress = szAddress.ToString();
-            m_sbDirectory = szDirectory.ToString();
-            m_sbUserName = szUserName.ToString();
-            m_sbPassword = szPassword.ToString();
+            m_szDirectory = szDirectory.ToString();
+            m_szUserName = szUserName.ToString();
+            m_szPassword = szPassword.ToString();
 
             string szUri = "ftp://" + szAddress.ToString() + szDirectory.ToString() + "//" + FB_BIOS_INI_FILE;
 
@@ -595,9 +595,9 @@ namespace fblib
 
         // Private Static
         static private string m_szAddress = string.Empty;
-        static private string m_sbDirectory = string.Empty;
-        static private string m_sbUserName = string.Empty;
-        static private string m_sbPassword = string.Empty;
+        static private string m_szDirectory = string.Empty;
+        static private string m_szUserName = string.Empty;
+        static private string m_szPassword = string.Empty;
         #endregion
     }
 
