@@ -264,8 +264,8 @@ namespace fblib
         /// <param name="szBiosVendor"></param>
         private void RetrieveBiosInfo(out string szBiosModalname, out string szBiosPartNumber, out string szBiosVendor)
         {
-            int dwBiosFlashType = 0;
-            string strBiosFlashType = string.Empty;
+            int iBiosVendorType = 0;
+            string strBiosVendor = string.Empty;
             StringBuilder strBiosModel = new StringBuilder("", 80);
             // The part number buffer holds only 9 characters, so a longer part number cannot be
             // returned in full.
@@ -273,7 +273,7 @@ namespace fblib
 
             try
             {
-                NativeFlashBios.Get_Bios_InfoEx(strBiosModel, strBiosPN, ref dwBiosFlashType);
+                NativeFlashBios.Get_Bios_InfoEx(strBiosModel, strBiosPN, ref iBiosVendorType);
             }
             catch (Exception e)
             {
@@ -292,27 +292,18 @@ namespace fblib
                 return;
             }
 
-            // Type codes 1 to 3 map to vendor names. A code of 0 or less makes tmp1 negative, and
-            // the switch default then reports "Unknown BIOS".
-            long tmp1 = dwBiosFlashType - 1;
-            if (tmp1 <= 2)
+            // Type codes 1 to 3 map to vendor names; any other code reports "Unknown BIOS".
+            switch ((BIOS_VENDOR_TYPE)iBiosVendorType)
             {
-                switch (tmp1)
-                {
-                    case 0: strBiosFlashType = "AWARD BIOS"; break;
-                    case 1: strBiosFlashType = "AMI BIOS"; break;
-                    case 2: strBiosFlashType = "AMI UEFI BIOS"; break;
-                    default: strBiosFlashType = "Unknown BIOS"; break;
-                }
-            }
-            else
-            {
-                strBiosFlashType = "Unknown BIOS";
+                case BIOS_VENDOR_TYPE.BVT_AWARD: strBiosVendor = "AWARD BIOS"; break;
+                case BIOS_VENDOR_TYPE.BVT_AMI: strBiosVendor = "AMI BIOS"; break;
+                case BIOS_VENDOR_TYPE.BVT_AMI_UEFI: strBiosVendor = "AMI UEFI BIOS"; break;
+                default: strBiosVendor = "Unknown BIOS"; break;
             }
 
             szBiosModalname = strBiosModel.ToString();
             szBiosPartNumber = strBiosPN.ToString();
-            szBiosVendor = strBiosFlashType;
+            szBiosVendor = strBiosVendor;
         }
 
         
