@@ -154,15 +154,13 @@ namespace fblib
         /// </summary>
         public bool GetBiosSize(out uint szFlashSize)
         {
-            bool result = false;
             this.RetrieveBiosSize(out szFlashSize);
             if(szFlashSize == 0)
             {
-                return result;
+                return false;
             }
 
-            result = true;
-            return result;
+            return true;
         }
 
         #endregion
@@ -390,11 +388,8 @@ namespace fblib
         /// <returns></returns>
         private bool Is9SeriesMB()
         {
-            // Always returns false; dwMask is not read.
-            ulong dwMask = 0x80000000;
-            bool result = false;
-
-            return result;
+            // Always returns false.
+            return false;
         }
 
         /// <summary>
@@ -460,8 +455,6 @@ namespace fblib
                 Console.WriteLine(e.Message);
                 throw;
             }
-
-            return;
         }
 
         /// <summary>
@@ -540,7 +533,6 @@ namespace fblib
 
             try
             {
-                info = new BIOS_OTHER_INFO();
                 // The native buffer is sized from the marshalled struct, including the 4-byte
                 // version array.
                 uiSize = (uint)Marshal.SizeOf(info);
