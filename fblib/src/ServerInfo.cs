@@ -102,9 +102,7 @@ namespace fblib
         #region Private Function
         private void GetCurrentPath(out string currPath)
         {
-            string currentPath = string.Empty;
-            currentPath = AppDomain.CurrentDomain.BaseDirectory.ToString();
-            currPath = currentPath;
+            currPath = AppDomain.CurrentDomain.BaseDirectory;
         }
 
         private void GetServerInfoFromConfigIni(out List<string> szServerInfo, out int iDefault)
@@ -130,7 +128,6 @@ namespace fblib
 
                 serverInfo.Add(strBuilder.ToString());
                 ++i;
-                str = string.Empty;
             }
 
             NativeKernel32Api.GetPrivateProfileString("SERVER", "Default", "", strBuilder, MAX_PATH, szCurrentMainFilePath);
@@ -342,7 +339,6 @@ namespace fblib
 
                 biosInfo.Add(strBuilder.ToString());
                 ++i;
-                str = string.Empty;
             }
 
             if (biosInfo.Count() <= 0)
@@ -388,7 +384,6 @@ namespace fblib
 
                 biosInfo.Add(strBuilder.ToString());
                 ++i;
-                str = string.Empty;
             }
 
             if (biosInfo.Count() <= 0)
@@ -416,13 +411,11 @@ namespace fblib
 
                     if (strBuilder.Length == 0)
                     {
-                        str1 = (str1 == null ? "" : str1);
                         break;
                     }
 
                     str1 += string.Format("{0}\n", strBuilder.ToString());
                     ++k;
-                    str = string.Empty;
                 }
 
                 // Value
@@ -451,7 +444,6 @@ namespace fblib
                 }
 
                 ++j;
-                str = string.Empty;
             }
 
             daWarnInfoTitle = new Dictionary<string, string>(daInfo);
@@ -505,7 +497,6 @@ namespace fblib
 
                 biosInfo.Add(strBuilder.ToString());
                 ++i;
-                str = string.Empty;
             }
 
             if (biosInfo.Count() <= 0)
@@ -533,13 +524,11 @@ namespace fblib
 
                     if (strBuilder.Length == 0)
                     {
-                        str1 = (str1 == null ? "" : str1);
                         break;
                     }
 
                     str1 += string.Format("{0}\n", strBuilder.ToString());
                     ++k;
-                    str = string.Empty;
                 }
 
                 // Value
@@ -568,7 +557,6 @@ namespace fblib
                 }
 
                 ++j;
-                str = string.Empty;
             }
 
             daWarnInfoTitle = new Dictionary<string, string>(daInfo);
